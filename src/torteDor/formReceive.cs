@@ -76,6 +76,10 @@ namespace torteDor
 
         private Button bShowLog;
 
+        private Button bRemAtt;
+
+        private Button bRemFa;
+
         /// <summary>
         /// SQL server name.
         /// </summary>
@@ -616,7 +620,7 @@ namespace torteDor
             updateAttButtons();
         }
 
-        private static string getXmlText(XmlDocument xmlDoc, XmlNamespaceManager nsm, string xpath)
+        internal static string getXmlText(XmlDocument xmlDoc, XmlNamespaceManager nsm, string xpath)
         {
             XmlNode xmlNode = xmlDoc.SelectSingleNode(xpath, nsm);
             if (xmlNode != null)
@@ -688,7 +692,7 @@ namespace torteDor
             bSaveAtt.Enabled = hasFile && lbAtt.Items.Count > 0;
         }
 
-        private static XmlDocument loadXml(string file)
+        internal static XmlDocument loadXml(string file)
         {
             XmlDocument xmlDocument = new XmlDocument
             {
@@ -699,7 +703,7 @@ namespace torteDor
             return xmlDocument;
         }
 
-        private static void saveXml(XmlDocument xmlDoc, string file)
+        internal static void saveXml(XmlDocument xmlDoc, string file)
         {
             using (MemoryStream memoryStream = new MemoryStream())
             {
@@ -1053,7 +1057,7 @@ namespace torteDor
 
         // Presune soubor do archivního adresáře DOF (při kolizi názvu přidává _2, _3...)
         // vraci cestu, kam byl soubor přesunut.
-        private static string moveToArchiv(string file, string archivPath)
+        internal static string moveToArchiv(string file, string archivPath)
         {   // _2, _3...
             string text = Path.GetFileNameWithoutExtension(file);
             string extension = Path.GetExtension(file);
@@ -1158,6 +1162,8 @@ namespace torteDor
 			tsslInfo = new ToolStripStatusLabel();
 			sfdAtt = new SaveFileDialog();
 			bShowLog = new Button();
+			bRemAtt = new Button();
+			bRemFa = new Button();
 			gbAtt.SuspendLayout();
 			gbEdoc.SuspendLayout();
 			statusStrip1.SuspendLayout();
@@ -1168,6 +1174,7 @@ namespace torteDor
 			gbAtt.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			gbAtt.Controls.Add(lbAtt);
 			gbAtt.Controls.Add(bSaveAtt);
+			gbAtt.Controls.Add(bRemAtt);
 			gbAtt.Location = new Point(5, 257);
 			gbAtt.Name = "gbAtt";
 			gbAtt.Size = new Size(775, 95);
@@ -1198,6 +1205,18 @@ namespace torteDor
 			bSaveAtt.UseVisualStyleBackColor = true;
 			bSaveAtt.Click += bSaveAtt_Click;
 			// 
+			// bRemAtt
+			// 
+			bRemAtt.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			bRemAtt.ImeMode = ImeMode.NoControl;
+			bRemAtt.Location = new Point(679, 56);
+			bRemAtt.Name = "bRemAtt";
+			bRemAtt.Size = new Size(88, 32);
+			bRemAtt.TabIndex = 2;
+			bRemAtt.Text = "Odobrať";
+			bRemAtt.UseVisualStyleBackColor = true;
+			bRemAtt.Click += bRemAtt_Click;
+			// 
 			// gbEdoc
 			// 
 			gbEdoc.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -1207,6 +1226,7 @@ namespace torteDor
 			gbEdoc.Controls.Add(bLoad);
 			gbEdoc.Controls.Add(lvFa);
 			gbEdoc.Controls.Add(bSett);
+			gbEdoc.Controls.Add(bRemFa);
 			gbEdoc.Location = new Point(5, 1);
 			gbEdoc.Name = "gbEdoc";
 			gbEdoc.Size = new Size(775, 250);
@@ -1273,6 +1293,18 @@ namespace torteDor
 			bSett.Text = "Nastavenie";
 			bSett.UseVisualStyleBackColor = true;
 			bSett.Click += bSett_Click;
+			// 
+			// bRemFa
+			// 
+			bRemFa.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			bRemFa.ImeMode = ImeMode.NoControl;
+			bRemFa.Location = new Point(679, 174);
+			bRemFa.Name = "bRemFa";
+			bRemFa.Size = new Size(88, 32);
+			bRemFa.TabIndex = 6;
+			bRemFa.Text = "Odstrániť";
+			bRemFa.UseVisualStyleBackColor = true;
+			bRemFa.Click += bRemFa_Click;
 			// 
 			// ofdAtt
 			// 

@@ -26,7 +26,7 @@ namespace torteDor.Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var psi = new ProcessStartInfo("python3", "\"" + Path.Combine(RepoDir, "stubs", script) + "\" --port " + Port + " " + args)
+            var psi = new ProcessStartInfo("python3", "\"" + Path.Combine(RepoDir, "stubs", script) + "\" --port " + Port + " " + args.Replace("{work}", WorkDir))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -66,11 +66,22 @@ namespace torteDor.Tests
     /// <summary>The SQL Server stand-in with a new database file.</summary>
     public sealed class SqlStub : StubProcess
     {
-        public SqlStub() : base("tds_server.py", "--user sa --password heslo --db \"" + Path.Combine(Path.GetTempPath(), "torteDorDb_" + Guid.NewGuid().ToString("N"), "erp.sqlite") + "\"") { }
+        public SqlStub() : base("tds_server.py", "--user sa --password heslo --db \"{work}/erp.sqlite\"") { }
 
         public string ConnString(string password = "heslo")
         {
             return belmeLin.gdata.GetConnStringData("127.0.0.1," + Port, "erp", "sa", password);
         }
+    }
+}
+
+namespace torteDor.Tests
+{
+    /// <summary>The provider API stand-in with an empty inbox.</summary>
+    public sealed class ApiStub : StubProcess
+    {
+        public ApiStub() : base("api_server.py", "--client-id demo --client-secret tajne") { }
+
+        public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
     }
 }

@@ -115,7 +115,7 @@ class Database:
             if not self.query('select 1 from dbo.imp_dof where DokladID = ?', (a['DokladID'],))[1]:
                 return self.result(0, 'Hlavička dokladu %s neexistuje.' % a['DokladID'], 1)
             ide = self.insert(table, a)
-            return self.result(ide, '%s %s zapsán.' % ('Řádek' if table == 'imp_pol' else 'Záloha', ide), 0)
+            return self.result(ide, ('Řádek %s zapsán.' if table == 'imp_pol' else 'Záloha %s zapsána.') % ide, 0)
         return run
 
 

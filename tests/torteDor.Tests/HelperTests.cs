@@ -155,6 +155,7 @@ namespace torteDor.Tests
                 FormSizeStore.Attach(form);
                 Assert.Equal(new Size(640, 480), form.Size);
             }
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\eFakturace\torteDor\" + name);
         }
     }
 }

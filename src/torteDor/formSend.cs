@@ -203,7 +203,7 @@ namespace torteDor
                 exportPath = getOdfPath(pImp == null ? null : pImp.OdfExportPath);
                 if (exportPath == null || !Directory.Exists(exportPath))
                 {
-                    tsslInfo.Text = "Nie je nastavený priečinok pre export vydaných faktúr.";
+                    tsslInfo.Text = exportPath == null ? "Nie je nastavený priečinok pre export vydaných faktúr." : "Priečinok pre export neexistuje: " + exportPath;
                     return;
                 }
                 string mask = string.IsNullOrWhiteSpace(pImp.ImportMaskXml) ? "*.xml" : pImp.ImportMaskXml;

@@ -463,19 +463,15 @@ namespace torteDor
                 XmlNamespaceManager nsm = createNsm(xmlDocument);
                 bool creditNote = xmlDocument.DocumentElement.LocalName == "CreditNote";
                 string docUuid = formReceive.getXmlText(xmlDocument, nsm, "/*/cbc:UUID");
-                XmlElement endpoint = xmlDocument.SelectSingleNode("/*/cac:AccountingCustomerParty/cac:Party/cbc:EndpointID", nsm) as XmlElement;
-                string receiver = endpoint == null ? "" : endpoint.InnerText.Trim();
-                if (endpoint != null && endpoint.GetAttribute("schemeID").Trim() != "")
-                {
-                    receiver = endpoint.GetAttribute("schemeID").Trim() + ":" + receiver;
-                }
+                // Rovnaky subor da rovnaky kluc, takze opakovane odoslanie je jedno doruceni.
+                string idempotencyKey = efaCoreAPI.UuidFromText(xml);
                 efaSapiDocument doc = new efaSapiDocument
                 {
-                    DocumentId = docUuid != "" ? docUuid : efaCoreAPI.UuidFromText(xml),
+                    DocumentId = docUuid != "" ? docUuid : idempotencyKey,
                     DocumentTypeId = creditNote ? DOCTYPE_CREDITNOTE : DOCTYPE_INVOICE,
                     ProcessId = PROCESS_BILLING,
                     SenderParticipantId = parImp.PeppolId,
-                    ReceiverParticipantId = receiver,
+                    ReceiverParticipantId = ublDocCore.endpointId(xmlDocument, nsm, "/*/cac:AccountingCustomerParty/cac:Party"),
                     CreationDateTimeUtc = DateTime.UtcNow,
                     Xml = xml
                 };
@@ -483,8 +479,7 @@ namespace torteDor
                 efaSendResult result;
                 using (efaCoreAPI api = new efaCoreAPI(parImp.BaseUrl, parImp.ClientId, parImp.ClientSec))
                 {
-                    // Rovnaky subor da rovnaky kluc, takze opakovane odoslanie je jedno doruceni.
-                    result = await api.SendDocumentAsync(doc, efaCoreAPI.UuidFromText(xml));
+                    result = await api.SendDocumentAsync(doc, idempotencyKey);
                 }
                 if (string.IsNullOrEmpty(result.DocumentId))
                 {

@@ -733,7 +733,7 @@ namespace torteDor
         /// <summary>
         /// EndpointID strany dokladu ve tvaru schemeID:hodnota (bez schemeID jen hodnota).
         /// </summary>
-        private static string endpointId(XmlDocument xmlDoc, XmlNamespaceManager nsm, string partyPath)
+        internal static string endpointId(XmlDocument xmlDoc, XmlNamespaceManager nsm, string partyPath)
         {
             XmlElement ep = xmlDoc.SelectSingleNode(partyPath + "/cbc:EndpointID", nsm) as XmlElement;
             if (ep == null || ep.InnerText.Trim() == "")

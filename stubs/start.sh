@@ -2,7 +2,8 @@
 # Starts torteDor the way the ERP does, against the stand-ins of stubs/ (not the real servers):
 # tds_server.py (SQL Server stand-in, 127.0.0.1:14330, database stubs/data/erp.sqlite, login sa/heslo)
 # and api_server.py (provider API stand-in, http://127.0.0.1:8089, client demo/demo-secret, inbox stubs/inbox),
-# each started when nothing listens on its port yet; then builds the program and runs it through erp_launch.py.
+# each started when nothing listens on its port yet; then builds the program and runs it through erp_launch.py,
+# with stubs/ first on PATH for the notepad.exe stand-in.
 #   stubs/start.sh receive | send
 set -e
 MODE="${1:-receive}"
@@ -24,4 +25,5 @@ fi
 for _ in $(seq 50); do listening "$SQL_PORT" && listening "$API_PORT" && break; sleep 0.2; done
 
 dotnet build "$HERE/../src/torteDor.csproj" -nologo -v quiet > "$HERE/data/build.log" || { cat "$HERE/data/build.log"; exit 1; }
+export PATH="$HERE:$PATH"
 exec python3 "$HERE/erp_launch.py" "MODE=$MODE;name=127.0.0.1,$SQL_PORT;database=erp;uid=sa;pwd=heslo"

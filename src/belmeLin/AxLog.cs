@@ -12,7 +12,10 @@ namespace belmeLin
       /// <summary>
       /// Log file name - current date.
       /// </summary>
-      private static string logFile = Environment.CurrentDirectory + "\\\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+      private static string logFile
+      {
+         get { return Environment.CurrentDirectory + "\\\\" + DateTime.Now.ToString("yyyyMMdd") + ".log"; }
+      }
       /// <summary>
       /// Write to log file.
       /// </summary>

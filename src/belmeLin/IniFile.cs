@@ -185,6 +185,7 @@ namespace belmeLin
          catch(Exception ex)
          {
             AxLog.LogFileWriteSTR(ex.Message);
+            throw;
          }
          finally
          {
@@ -224,8 +225,14 @@ namespace belmeLin
                   param.Value = DBNull.Value;
                }
             }
-         da.Fill(dt);
-         da.Dispose();
+         try
+         {
+            da.Fill(dt);
+         }
+         finally
+         {
+            da.Dispose();
+         }
          return dt;
       }
       /// <summary>
@@ -468,7 +475,7 @@ namespace belmeLin
                {
                   sValue = "19000101 00:00:00";
                }
-               if (sValue.Substring(2, 1) == ".")
+               if (sValue.Length >= 10 && sValue.Substring(2, 1) == "." && sValue.Substring(5, 1) == ".")
                {
                   sValue = sValue.Substring(6, 4) + sValue.Substring(3, 2) + sValue.Substring(0, 2);
                }

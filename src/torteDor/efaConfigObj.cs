@@ -43,6 +43,7 @@ namespace torteDor
                 DataTable dt = belmeLin.gdata.GetDataTableFromSP(sCon, null, "sp_efa_paramsave", par);
                 if (dt != null){
                     int i = dt.Rows.Count;
+                    returnValue = true;
                 }
             }
             return returnValue;

@@ -53,7 +53,14 @@ namespace torteDor
                 pImp = new ParametryImportu();
             }
             // The result replaces pImp; when it is null the controls keep their current contents.
-            pImp = efaConfigObj.GetParamsFromDB(pImp, _sCon);
+            try
+            {
+                pImp = efaConfigObj.GetParamsFromDB(pImp, _sCon);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Chyba načítania parametrov", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             if (pImp != null)
             {
                 tbRadaDof.Text = pImp.DoklRadaDof;
@@ -183,7 +190,14 @@ namespace torteDor
             pImp.ImportMask = tbImportMask.Text;
             pImp.ShodaSkkIs = cbSkkShoda.SelectedIndex;
             // Runs only after every check has passed, so a rejected entry writes nothing.
-            efaConfigObj.StoreParamsToDB(pImp, _sCon);
+            try
+            {
+                efaConfigObj.StoreParamsToDB(pImp, _sCon);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Chyba uloženia parametrov", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void checkBox1_CheckedChanged(object sender, EventArgs e) { }

@@ -159,7 +159,8 @@ namespace torteDor
         {
 
             // One connection is opened for the life of the form and shared with the settings
-            // dialog, the series dialog and the import. It is closed here only when opening fails.
+            // dialog, the series dialog and the import. It is closed here when opening fails, else
+            // in Dispose.
             _sCon = new SqlConnection(gdata.GetConnStringData(this.SqlName, this.SqlDb, this.SqlLogin, this.SqlPass));
             try
             {
@@ -1137,6 +1138,10 @@ namespace torteDor
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing && _sCon != null)
+            {
+                _sCon.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -522,6 +522,10 @@ namespace torteDor
             {
                 components.Dispose();
             }
+            if (disposing && _sCon != null)
+            {
+                _sCon.Dispose();
+            }
             base.Dispose(disposing);
         }
 

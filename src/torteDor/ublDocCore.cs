@@ -307,9 +307,9 @@ namespace torteDor
             // Číslo rady dokladu - z importu (explicitní parametr), jinak z nastavení
             // nebo rozhodnutím dle kódu typu dokladu.
             string radaCis = string.IsNullOrWhiteSpace(radaDof) ? par.DoklRadaDof : radaDof.Trim();
-            // Invoice type code 386 (prepayment invoice) always switches to the advance-invoice
-            // series. This overrides even an explicit radaDof. Credit notes never switch.
-            if (!je_dobropis && docTypeCode == "386")
+            // Invoice type code 386 (prepayment invoice) switches to the advance-invoice series
+            // unless radaDof is given explicitly. Credit notes never switch.
+            if (!je_dobropis && docTypeCode == "386" && string.IsNullOrWhiteSpace(radaDof))
                 radaCis = par.DoklRadaDofZalohy;
 
             AxSqlParamColl axParam = new AxSqlParamColl();

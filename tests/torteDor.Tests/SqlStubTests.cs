@@ -162,10 +162,31 @@ namespace torteDor.Tests
                 DataRow l = Select(con, "imp_pol", "7c1d2e3f0a1b2c3d4e5f").Rows[0];
                 Assert.Equal(new object[] { "0001", "SKR-M8", 4.0, 5.0, 23.0, "H87", "" }, Line(l));
 
-                // 386 = zalohova faktura: rad zaloh i pri explicitne zadanom rade
+                // 386 = zalohova faktura: rad zaloh, explicitne zadany rad ma prednost
                 Assert.False(Import(con, Sample("FV2026-0101.xml", "<cbc:InvoiceTypeCode>380", "<cbc:InvoiceTypeCode>386",
-                    "3f2b1c4e-8d7a", "11111111-8d7a"), "adv.log", "D1"));
+                    "3f2b1c4e-8d7a", "11111111-8d7a"), "adv.log"));
                 Assert.Equal("D2", Select(con, "imp_dof", "111111112a3b4c5d6e7f").Rows[0]["RadaCislo"]);
+                Assert.False(Import(con, Sample("FV2026-0101.xml", "<cbc:InvoiceTypeCode>380", "<cbc:InvoiceTypeCode>386",
+                    "3f2b1c4e-8d7a", "22222222-8d7a"), "adv.log", "D1"));
+                Assert.Equal("D1", Select(con, "imp_dof", "222222222a3b4c5d6e7f").Rows[0]["RadaCislo"]);
+            }
+        }
+
+        [Fact]
+        public void FailingProcedureAbortsImportInsteadOfSuccess()
+        {
+            using (var con = new SqlConnection(_sql.ConnString()))
+            {
+                con.Open();
+                gdata.GetDataTableFromSQL(con, null, "alter table dbo.imp_zal rename to imp_zal_off", null);
+                try
+                {
+                    Assert.ThrowsAny<SqlException>(() => Import(con, Sample("FV2026-0101.xml", "3f2b1c4e-8d7a", "33333333-8d7a"), "fail.log"));
+                }
+                finally
+                {
+                    gdata.GetDataTableFromSQL(con, null, "alter table dbo.imp_zal_off rename to imp_zal", null);
+                }
             }
         }
 

@@ -20,7 +20,7 @@ namespace torteDor
                        _kartaCisloIS = "",
                        _kartaAltCisloIS = "",
                        _kartaPluIs = "",
-                       _vpnIs = "",
+                       _vnpIs = "",
                        _DofImportPath = "",
                        _DofArchivPath = "",
                        _OdfExportPath = "",
@@ -77,8 +77,8 @@ namespace torteDor
             set { this._kartaPluIs = value; }
         }
         public string VnpIs {
-            get { return this._vpnIs;}
-            set { this._vpnIs = value;}
+            get { return this._vnpIs;}
+            set { this._vnpIs = value;}
         }
 
         public int ShodaSkkIs {
@@ -250,7 +250,7 @@ namespace torteDor
             this._kartaCisloIS = "";
             this._kartaAltCisloIS = "";
             this._kartaPluIs = "";
-            this._vpnIs = "";
+            this._vnpIs = "";
             this._ic = "--";
 
             this._shodaSkk = 0;

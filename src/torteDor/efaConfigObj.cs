@@ -81,7 +81,7 @@ namespace torteDor
                         // PEPPOL ID se nedrzi v konfiguraci torteDor,
                         // dopocita se z DIC vlastni firmy
                         if (paImp.PeppolId == "")
-                            paImp.PeppolId = GetPopilID(sCon);
+                            paImp.PeppolId = GetPeppolID(sCon);
                     }
                 }
             }
@@ -93,9 +93,9 @@ namespace torteDor
         /// "SK" number drops the prefix, so "SK123" gives "0245:123". A "CZ" number keeps it, so
         /// "CZ123" gives "9929:CZ123". Any other prefix gives "".
         /// </summary>
-        public static string GetPopilID(SqlConnection sCon) {
+        public static string GetPeppolID(SqlConnection sCon) {
             string peppolid = "";
-            string sqlJson = @"
+            string sql = @"
 declare @dic varchar(25)
 select @dic = (select dic16207 from dbo.axpart16200 where ide_part00000 = (select top 1 DOUBLE17556 from dbo.axoption17500 where modname17501 = '1201'))
 
@@ -104,7 +104,7 @@ select (case SUBSTRING(@dic,1,2)
 	when 'CZ' then '9929:'+RTRIM(substring(@dic,1,25))
 	else '' end) as peppolId
 			";
-            DataTable dt = belmeLin.gdata.GetDataTableFromSQL(sCon, null, sqlJson, null);
+            DataTable dt = belmeLin.gdata.GetDataTableFromSQL(sCon, null, sql, null);
             if (dt != null && dt.Rows.Count > 0) {
                 peppolid = dt.Rows[0]["peppolId"].ToString().Trim();
                 // A scheme prefix with an empty VAT number, such as "0245:", is treated as no ID.

@@ -59,7 +59,7 @@ namespace torteDor.Tests
                 try
                 {
                     SetOwnDic(con, dic);
-                    Assert.Equal(peppolId, efaConfigObj.GetPopilID(con));
+                    Assert.Equal(peppolId, efaConfigObj.GetPeppolID(con));
                 }
                 finally
                 {

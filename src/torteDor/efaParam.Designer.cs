@@ -283,7 +283,7 @@ namespace torteDor
             this.bDofArchivPath.TabIndex = 35;
             this.bDofArchivPath.Text = "...";
             this.bDofArchivPath.UseVisualStyleBackColor = true;
-            this.bDofArchivPath.Click += new System.EventHandler(this.bAtchivPath_Click);
+            this.bDofArchivPath.Click += new System.EventHandler(this.bDofArchivPath_Click);
             // 
             // tbArchDofPath
             // 
@@ -416,7 +416,7 @@ namespace torteDor
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Nastavenie parametrov SAPI eFakturácie";
-            this.Shown += new System.EventHandler(this.isdocParam_Shown);
+            this.Shown += new System.EventHandler(this.efaParam_Shown);
             this.gbSetup.ResumeLayout(false);
             this.gbSetup.PerformLayout();
             this.pButtonHolder.ResumeLayout(false);

@@ -41,7 +41,7 @@ namespace torteDor
         /// Fills the controls once the form is visible, reusing the same load path as clicking the
         /// label.
         /// </summary>
-        private void isdocParam_Shown(object sender, EventArgs e)
+        private void efaParam_Shown(object sender, EventArgs e)
         {
             lbIco_Click(sender, e);
         }
@@ -139,7 +139,7 @@ namespace torteDor
 
         private void bAdd_Click(object sender, EventArgs e) { }
 
-        private void bAtchivPath_Click(object sender, EventArgs e)
+        private void bDofArchivPath_Click(object sender, EventArgs e)
         {
             fbDialog.SelectedPath = tbArchDofPath.Text;
             if (fbDialog.ShowDialog() == DialogResult.OK)

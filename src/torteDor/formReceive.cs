@@ -131,7 +131,7 @@ namespace torteDor
             chDocDic.Text = "DIČ dodávateľa";
             chDocDic.Width = 105;
             // The handler keeps the form open while a download or processing run is active.
-            FormClosing += formSend_FormClosing;
+            FormClosing += formReceive_FormClosing;
             FormSizeStore.Attach(this);
 			updateAttButtons();
 		}
@@ -155,7 +155,7 @@ namespace torteDor
             }
         }
 
-        private void formSend_Shown(object sender, EventArgs e)
+        private void formReceive_Shown(object sender, EventArgs e)
         {
 
             // One connection is opened for the life of the form and shared with the settings
@@ -179,7 +179,7 @@ namespace torteDor
             loadeFaFromAPI(parImp);
         }
 
-        private void formSend_FormClosing(object sender, FormClosingEventArgs e)
+        private void formReceive_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Pokud se stahuje nebo zpracovava, zeptame se na preruseni.
             if (!_busy)
@@ -1357,7 +1357,7 @@ namespace torteDor
 			Name = "formReceive";
 			StartPosition = FormStartPosition.CenterScreen;
 			Text = "formReceive";
-			Shown += formSend_Shown;
+			Shown += formReceive_Shown;
 			gbAtt.ResumeLayout(false);
 			gbEdoc.ResumeLayout(false);
 			statusStrip1.ResumeLayout(false);

@@ -20,17 +20,17 @@ namespace torteDor
 
                 string sParamMode = DecodeParam.GetParam(sUserData, "MODE");
                 string sName = ConfigurationManager.AppSettings["ServerName"].ToString().Trim();
-                string sDabaseName = DecodeParam.GetParam(sUserData, "name");
+                string sServerName = DecodeParam.GetParam(sUserData, "name");
                 if (sName != "")
                 {
-                    sDabaseName = sName;
+                    sServerName = sName;
                 }
 
                 if (sParamMode.ToLower() == "send")
                 {
                     using (formSend formSend = new formSend())
                     {
-                        formSend.SqlName = sDabaseName;
+                        formSend.SqlName = sServerName;
                         formSend.SqlDb = DecodeParam.GetParam(sUserData, "database");
                         formSend.SqlLogin = DecodeParam.GetParam(sUserData, "uid");
                         formSend.SqlPass = DecodeParam.GetParam(sUserData, "pwd");
@@ -42,7 +42,7 @@ namespace torteDor
                 {
                     using (formReceive formReceive = new formReceive())
                     {
-                        formReceive.SqlName = sDabaseName;
+                        formReceive.SqlName = sServerName;
                         formReceive.SqlDb = DecodeParam.GetParam(sUserData, "database");
                         formReceive.SqlLogin = DecodeParam.GetParam(sUserData, "uid");
                         formReceive.SqlPass = DecodeParam.GetParam(sUserData, "pwd");

@@ -457,16 +457,16 @@ namespace torteDor
             }
             // Trailing dots and spaces are removed because Windows drops them from file names.
             // Without this, the name on disk could differ from the one being checked.
-            string text = stringBuilder.ToString().Trim().TrimEnd('.');
+            string name = stringBuilder.ToString().Trim().TrimEnd('.');
             // Example: a 200-character ID is cut to 150 characters, so two long IDs with the same
             // start map to the same file.
-            if (text.Length > 150)
+            if (name.Length > 150)
             {
-                text = text.Substring(0, 150);
+                name = name.Substring(0, 150);
             }
-            if (text.Length != 0)
+            if (name.Length != 0)
             {
-                return text;
+                return name;
             }
             // An empty result gets a random GUID. The same document then gets a different name on
             // every download, so the existence check never matches it.
@@ -509,11 +509,11 @@ namespace torteDor
                     data = new UTF8Encoding(false).GetBytes(doc.PayloadText);
                 }
             }
-            string text = file + ".tmp";
+            string tmpFile = file + ".tmp";
             // Written to a ".tmp" sibling first and then moved into place, so a failed write never
             // leaves a partial ProviderDocumentId.xml in the import folder. A partial file would
             // count as "already downloaded" on the next load and would never be fetched again.
-            File.WriteAllBytes(text, data);
+            File.WriteAllBytes(tmpFile, data);
             // File.Move on .NET Framework throws if the target exists, so an existing file of the
             // same name is deleted first. The caller skips existing files, so this only matters if
             // one appears between the check and the save.
@@ -521,7 +521,7 @@ namespace torteDor
             {
                 File.Delete(file);	// remove possible existing soubor
             }
-            File.Move(text, file);
+            File.Move(tmpFile, file);
         }
 
         // Načte list prijatých faktúr z importního adresáře
@@ -545,16 +545,16 @@ namespace torteDor
                 string mask = string.IsNullOrWhiteSpace(pImp.ImportMaskXml) ? "*.xml" : pImp.ImportMaskXml;
                 string[] files = Directory.GetFiles(importPath, mask, SearchOption.TopDirectoryOnly);
                 Array.Sort(files, StringComparer.OrdinalIgnoreCase);
-                foreach (string text in files)
+                foreach (string file in files)
                 {
-                    ListViewItem listViewItem = new ListViewItem(Path.GetFileName(text));
+                    ListViewItem listViewItem = new ListViewItem(Path.GetFileName(file));
                     // Name always holds the path, even for error rows. Tag holds it only for
                     // parsed UBL, which is why getSelectedFile ignores error rows while processing
                     // and deleting still see them.
-                    listViewItem.Name = text;
+                    listViewItem.Name = file;
                     try
                     {
-                        XmlDocument xmlDocument = loadXml(text);
+                        XmlDocument xmlDocument = loadXml(file);
                         XmlElement documentElement = xmlDocument.DocumentElement;
                         if (documentElement == null || (documentElement.LocalName != "Invoice" && documentElement.LocalName != "CreditNote"))
                         {
@@ -579,7 +579,7 @@ namespace torteDor
                         listViewItem.SubItems.Add(docId);
                         listViewItem.SubItems.Add(supplier);
                         listViewItem.SubItems.Add(dic);
-                        listViewItem.Tag = text;
+                        listViewItem.Tag = file;
                         if (documentElement.LocalName == "CreditNote")
                         {
                             listViewItem.ToolTipText = "Dobropis";
@@ -642,10 +642,10 @@ namespace torteDor
             {
                 return null;
             }
-            string text = lvFa.SelectedItems[0].Tag as string;		// V chybnych radcich je null
-            if (!string.IsNullOrEmpty(text) && File.Exists(text))
+            string file = lvFa.SelectedItems[0].Tag as string;		// V chybnych radcich je null
+            if (!string.IsNullOrEmpty(file) && File.Exists(file))
             {
-                return text;
+                return file;
             }
             return null;
         }
@@ -716,19 +716,19 @@ namespace torteDor
         private void bRemAtt_Click(object sender, EventArgs e)
         {
             string selectedFile = getSelectedFile();
-            string text = lbAtt.SelectedItem as string;
+            string attId = lbAtt.SelectedItem as string;
             // The file is checked before the selection, so nothing is shown when no invoice is
             // selected.
             if (selectedFile == null)
             {
                 return;
             }
-            if (text == null)
+            if (attId == null)
             {
                 MessageBox.Show("Vyberte prílohu, ktorú chcete odobrať.", "Odobratie prílohy", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
-            if (MessageBox.Show("Naozaj odobrať prílohu?\n\n" + text, "Odobratie prílohy", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.OK)
+            if (MessageBox.Show("Naozaj odobrať prílohu?\n\n" + attId, "Odobratie prílohy", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.OK)
             {
                 return;
             }
@@ -736,7 +736,7 @@ namespace torteDor
             try
             {
                 XmlDocument xmlDoc = loadXml(selectedFile);
-                ublAttDocument.RemoveAttachment(xmlDoc, text);
+                ublAttDocument.RemoveAttachment(xmlDoc, attId);
                 saveXml(xmlDoc, selectedFile);
             }
             catch (Exception ex)
@@ -763,14 +763,14 @@ namespace torteDor
             }
             ListViewItem listViewItem = lvFa.SelectedItems[0];
             // Name is used rather than Tag, so error rows can be deleted as well.
-            string text = listViewItem.Name;
-            string text2 = ((listViewItem.SubItems.Count > 1) ? listViewItem.SubItems[1].Text : string.Empty);
-            if (string.IsNullOrEmpty(text))
+            string filePath = listViewItem.Name;
+            string docNumber = ((listViewItem.SubItems.Count > 1) ? listViewItem.SubItems[1].Text : string.Empty);
+            if (string.IsNullOrEmpty(filePath))
             {
                 return;
             }
             if (MessageBox.Show(
-                "Odstrániť XML súbor faktúry?\n\nČíslo dokladu: " + text2 + "\nSúbor: " + Path.GetFileName(text),
+                "Odstrániť XML súbor faktúry?\n\nČíslo dokladu: " + docNumber + "\nSúbor: " + Path.GetFileName(filePath),
                 "Odstránenie faktúry", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.OK)
             {
                 return;
@@ -778,9 +778,9 @@ namespace torteDor
             Cursor = Cursors.WaitCursor;
             try
             {
-                if (File.Exists(text))
+                if (File.Exists(filePath))
                 {
-                    File.Delete(text);
+                    File.Delete(filePath);
                 }
             }
             catch (Exception ex)
@@ -798,12 +798,12 @@ namespace torteDor
         private void bSaveAtt_Click(object sender, EventArgs e)
         {
             string selectedFile = getSelectedFile();
-            string text = lbAtt.SelectedItem as string;
+            string attId = lbAtt.SelectedItem as string;
             if (selectedFile == null)
             {
                 return;
             }
-            if (text == null)
+            if (attId == null)
             {
                 MessageBox.Show("Vyberte prílohu, ktorú chcete uložiť.", "Uloženie prílohy", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
@@ -813,7 +813,7 @@ namespace torteDor
             string documentType;
             try
             {
-                content = ublAttDocument.GetAttachment(loadXml(selectedFile), text, out fileName, out documentType);
+                content = ublAttDocument.GetAttachment(loadXml(selectedFile), attId, out fileName, out documentType);
             }
             catch (Exception ex)
             {
@@ -822,20 +822,20 @@ namespace torteDor
             }
             // The UBL filename is reduced to its last segment and sanitised before it is offered
             // as a save name. With no extension, one is derived from the document type.
-            string text2 = safeFileName((string.IsNullOrEmpty(fileName) ? text : Path.GetFileName(fileName)));
-            string text3 = Path.GetExtension(text2);
-            if (string.IsNullOrEmpty(text3))
+            string saveName = safeFileName((string.IsNullOrEmpty(fileName) ? attId : Path.GetFileName(fileName)));
+            string ext = Path.GetExtension(saveName);
+            if (string.IsNullOrEmpty(ext))
             {
-                text3 = ublAttDocument.GetExtension(documentType);
-                text2 += text3;
+                ext = ublAttDocument.GetExtension(documentType);
+                saveName += ext;
             }
             sfdAtt.Title = "Uložiť prílohu";
             sfdAtt.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            sfdAtt.FileName = text2;
-            sfdAtt.Filter = (string.IsNullOrEmpty(text3) ? "Všetky súbory (*.*)|*.*" : ("Súbor " + text3.TrimStart(new char[] { '.' }).ToUpperInvariant() + " (*" + text3 + ")|*" + text3 + "|Všetky súbory (*.*)|*.*"));
+            sfdAtt.FileName = saveName;
+            sfdAtt.Filter = (string.IsNullOrEmpty(ext) ? "Všetky súbory (*.*)|*.*" : ("Súbor " + ext.TrimStart(new char[] { '.' }).ToUpperInvariant() + " (*" + ext + ")|*" + ext + "|Všetky súbory (*.*)|*.*"));
             sfdAtt.FilterIndex = 1;
             // If the extension is empty, DefaultExt is empty too, and no extension is appended.
-            sfdAtt.DefaultExt = text3.TrimStart('.');
+            sfdAtt.DefaultExt = ext.TrimStart('.');
             sfdAtt.AddExtension = true;
             sfdAtt.OverwritePrompt = true;
             sfdAtt.RestoreDirectory = true;
@@ -960,26 +960,26 @@ namespace torteDor
                         errors.Add(fileName + ": súbor neexistuje");
                         continue;
                     }
-                    bool flag;
+                    bool failed;
                     try
                     {
                         // The call returns true on failure, not on success. Failed files stay in
                         // the import folder.
-                        flag = ublDocCore.ImportUblFile(new FileInfo(file), logName, _sCon, parImp, null, mojeIc,false, radaDof);				// vraci true pri chybe
-                        if (flag)
+                        failed = ublDocCore.ImportUblFile(new FileInfo(file), logName, _sCon, parImp, null, mojeIc,false, radaDof);				// vraci true pri chybe
+                        if (failed)
                         {
                             errors.Add(fileName + ": chyba importu (podrobnosti v logu)");
                         }
                     }
                     catch (Exception ex)
                     {
-                        flag = true;
+                        failed = true;
                         errors.Add(fileName + ": " + ex.Message);
                     }
                     
                     // A successful import counts as OK even if the acknowledgement or the move
                     // fails afterwards. Those are counted separately.
-                    if (!flag)
+                    if (!failed)
                     {
                         cntOk++;
                         tsslInfo.Text = string.Format("Potvrdzujem spracovanie {0}/{1}: {2}", i + 1, files.Count, fileName);
@@ -1060,14 +1060,14 @@ namespace torteDor
         // vraci cestu, kam byl soubor přesunut.
         internal static string moveToArchiv(string file, string archivPath)
         {   // _2, _3...
-            string text = Path.GetFileNameWithoutExtension(file);
+            string baseName = Path.GetFileNameWithoutExtension(file);
             string extension = Path.GetExtension(file);
-            string destFileName = Path.Combine(archivPath, text + extension);
+            string destFileName = Path.Combine(archivPath, baseName + extension);
             // Example: if a.xml and a_2.xml exist, the file goes to a_3.xml. The check and the
             // move are not atomic.
             for (int i = 2; File.Exists(destFileName); i++)
             {
-                destFileName = Path.Combine(archivPath, text + "_" + i + extension);
+                destFileName = Path.Combine(archivPath, baseName + "_" + i + extension);
             }
             File.Move(file, destFileName);
             return destFileName;
@@ -1088,10 +1088,10 @@ namespace torteDor
                 pathRaw = Directory.GetCurrentDirectory();
             }
             pathRaw = pathRaw.Trim();
-            string text = Path.Combine(pathRaw, "importUbl_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
+            string logFile = Path.Combine(pathRaw, "importUbl_" + DateTime.Today.ToString("yyyyMMdd") + ".log");
             try
             {
-                if (!File.Exists(text))
+                if (!File.Exists(logFile))
                 {
                     if (!Directory.Exists(pathRaw))
                     {
@@ -1099,21 +1099,21 @@ namespace torteDor
                         return;
                     }
                     // Dnesny log zatim neni - pripadne se nabidne posledni dostupny.
-                    string text2 = Directory.GetFiles(pathRaw, "importUbl_*.log", SearchOption.TopDirectoryOnly)
+                    string lastLog = Directory.GetFiles(pathRaw, "importUbl_*.log", SearchOption.TopDirectoryOnly)
                                     .OrderBy(f => Path.GetFileName(f), StringComparer.OrdinalIgnoreCase) // yyyyMMdd v nazvu = chronologicke razeni.
                                     .LastOrDefault();
-                    if (text2 == null)
+                    if (lastLog == null)
                     {
                         MessageBox.Show("V priečinku zatiaľ nie je žiadny log importu:\n" + pathRaw, "Log importu", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;
                     }
-                    if (MessageBox.Show("Dnešný log importu ešte neexistuje.\n\nZobraziť posledný log?\n" + Path.GetFileName(text2), "Log importu", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                    if (MessageBox.Show("Dnešný log importu ešte neexistuje.\n\nZobraziť posledný log?\n" + Path.GetFileName(lastLog), "Log importu", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                     {
                         return;
                     }
-                    text = text2;
+                    logFile = lastLog;
                 }
-                Process.Start(new ProcessStartInfo(text)
+                Process.Start(new ProcessStartInfo(logFile)
                 {
                     UseShellExecute = true
                 });		// ShellExecute otevre .log v aplikaci nastavene ve Windows.
@@ -1124,11 +1124,11 @@ namespace torteDor
                 {
                     // This is only tried if the shell start throws, for example when no program is
                     // associated with .log files.
-                    Process.Start("notepad.exe", "\"" + text + "\"");
+                    Process.Start("notepad.exe", "\"" + logFile + "\"");
                 }
                 catch (Exception)
                 {
-                    MessageBox.Show(ex.Message + "\n\n" + text, "Chyba zobrazenia logu", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message + "\n\n" + logFile, "Chyba zobrazenia logu", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
         }

@@ -209,16 +209,16 @@ namespace torteDor
                 string mask = string.IsNullOrWhiteSpace(pImp.ImportMaskXml) ? "*.xml" : pImp.ImportMaskXml;
                 string[] files = Directory.GetFiles(exportPath, mask, SearchOption.TopDirectoryOnly);
                 Array.Sort(files, StringComparer.OrdinalIgnoreCase);
-                foreach (string text in files)
+                foreach (string file in files)
                 {
                     efaObj efaObj = new efaObj();
-                    efaObj.fileInfo = new FileInfo(text);
-                    efaObj.fileName = Path.GetFileName(text);
+                    efaObj.fileInfo = new FileInfo(file);
+                    efaObj.fileName = Path.GetFileName(file);
                     ListViewItem listViewItem = new ListViewItem(efaObj.fileName);
-                    listViewItem.Name = text;
+                    listViewItem.Name = file;
                     try
                     {
-                        XmlDocument xmlDocument = formReceive.loadXml(text);
+                        XmlDocument xmlDocument = formReceive.loadXml(file);
                         XmlElement documentElement = xmlDocument.DocumentElement;
                         if (documentElement == null || (documentElement.LocalName != "Invoice" && documentElement.LocalName != "CreditNote"))
                         {
@@ -392,12 +392,12 @@ namespace torteDor
         private void bRemAtt_Click(object sender, EventArgs e)
         {
             string selectedFile = getSelectedFile();
-            string text = lbAtt.SelectedItem as string;
+            string attId = lbAtt.SelectedItem as string;
             if (selectedFile == null)
             {
                 return;
             }
-            if (text == null)
+            if (attId == null)
             {
                 MessageBox.Show("Vyberte prílohu, ktorú chcete odobrať.", "Odobratie prílohy", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
@@ -405,7 +405,7 @@ namespace torteDor
             try
             {
                 XmlDocument xmlDoc = formReceive.loadXml(selectedFile);
-                ublAttDocument.RemoveAttachment(xmlDoc, text);
+                ublAttDocument.RemoveAttachment(xmlDoc, attId);
                 formReceive.saveXml(xmlDoc, selectedFile);
             }
             catch (Exception ex)

@@ -67,7 +67,7 @@ namespace belmeLin
       public string IniReadValue(string Section, string Key)
       {
          StringBuilder temp = new StringBuilder(255);
-         int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+         GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
          return temp.ToString();
       }
    }
@@ -459,7 +459,7 @@ namespace belmeLin
          string sValue = "";
          if (xNode != null)
          {
-            sValue = xNode.InnerText.ToString();
+            sValue = xNode.InnerText;
          }
 
          switch (paramType.ToLower())

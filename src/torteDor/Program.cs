@@ -19,7 +19,7 @@ namespace torteDor
                 string sUserData = DecodeParam.DecodeParamFX(args[0]);
 
                 string sParamMode = DecodeParam.GetParam(sUserData, "MODE");
-                string sName = ConfigurationManager.AppSettings["ServerName"].ToString().Trim();
+                string sName = ConfigurationManager.AppSettings["ServerName"].Trim();
                 string sServerName = DecodeParam.GetParam(sUserData, "name");
                 if (sName != "")
                 {

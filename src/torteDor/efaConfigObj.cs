@@ -42,7 +42,6 @@ namespace torteDor
                 // provedu ulozeni vstupnich hodnot
                 DataTable dt = belmeLin.gdata.GetDataTableFromSP(sCon, null, "sp_efa_paramsave", par);
                 if (dt != null){
-                    int i = dt.Rows.Count;
                     returnValue = true;
                 }
             }

@@ -561,8 +561,8 @@ namespace torteDor
                             throw new InvalidOperationException("Súbor nie je UBL Invoice ani CreditNote.");
                         }
                         XmlNamespaceManager nsm = new XmlNamespaceManager(xmlDocument.NameTable);
-                        nsm.AddNamespace("cac", "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2");
-                        nsm.AddNamespace("cbc", "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2");
+                        nsm.AddNamespace("cac", ublAttDocument.NS_CAC);
+                        nsm.AddNamespace("cbc", ublAttDocument.NS_CBC);
                         string docId = getXmlText(xmlDocument, nsm, "/*/cbc:ID");
                         string supplier = getXmlText(xmlDocument, nsm, "/*/cac:AccountingSupplierParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName");
                         if (supplier == string.Empty)

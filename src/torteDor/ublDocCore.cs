@@ -384,7 +384,7 @@ namespace torteDor
                 XmlElement qtyNode = line.SelectSingleNode(qtyElem, ns) as XmlElement;
                 // The quantity goes from decimal to double here and back to decimal when written,
                 // so it can pick up binary rounding.
-                double pocetMj = qtyNode == null ? 0d : (double)(double)toDec(qtyNode.InnerText);
+                double pocetMj = qtyNode == null ? 0d : (double)toDec(qtyNode.InnerText);
                 string mjPol = qtyNode == null ? "" : qtyNode.GetAttribute("unitCode").Trim();
                 if (mjPol == "")
                     mjPol = "--";
@@ -469,8 +469,7 @@ namespace torteDor
                 axParam.AddParam("dph", 0);
                 axParam.AddParam("mena", kodMeny);
 
-                decimal tmpide;
-                if (execSp(sCon, "dbo.sp_impisdoc_zal", axParam, logFile, lOut, out tmpide))
+                if (execSp(sCon, "dbo.sp_impisdoc_zal", axParam, logFile, lOut, out _))
                     afRet = true;
             }
 

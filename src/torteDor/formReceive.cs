@@ -560,9 +560,7 @@ namespace torteDor
                         {
                             throw new InvalidOperationException("Súbor nie je UBL Invoice ani CreditNote.");
                         }
-                        XmlNamespaceManager nsm = new XmlNamespaceManager(xmlDocument.NameTable);
-                        nsm.AddNamespace("cac", ublAttDocument.NS_CAC);
-                        nsm.AddNamespace("cbc", ublAttDocument.NS_CBC);
+                        XmlNamespaceManager nsm = createNsm(xmlDocument);
                         string docId = getXmlText(xmlDocument, nsm, "/*/cbc:ID");
                         string supplier = getXmlText(xmlDocument, nsm, "/*/cac:AccountingSupplierParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName");
                         if (supplier == string.Empty)
@@ -619,6 +617,14 @@ namespace torteDor
             bReload.Enabled = !busy;
             lvFa.Enabled = !busy;
             updateAttButtons();
+        }
+
+        internal static XmlNamespaceManager createNsm(XmlDocument xmlDocument)
+        {
+            XmlNamespaceManager nsm = new XmlNamespaceManager(xmlDocument.NameTable);
+            nsm.AddNamespace("cac", ublAttDocument.NS_CAC);
+            nsm.AddNamespace("cbc", ublAttDocument.NS_CBC);
+            return nsm;
         }
 
         internal static string getXmlText(XmlDocument xmlDoc, XmlNamespaceManager nsm, string xpath)

@@ -224,7 +224,7 @@ namespace torteDor
                         {
                             throw new InvalidOperationException("Súbor nie je UBL Invoice ani CreditNote.");
                         }
-                        XmlNamespaceManager nsm = createNsm(xmlDocument);
+                        XmlNamespaceManager nsm = formReceive.createNsm(xmlDocument);
                         efaObj.docNumber = formReceive.getXmlText(xmlDocument, nsm, "/*/cbc:ID");
                         efaObj.docOdberatel = formReceive.getXmlText(xmlDocument, nsm, "/*/cac:AccountingCustomerParty/cac:Party/cac:PartyLegalEntity/cbc:RegistrationName");
                         if (efaObj.docOdberatel == string.Empty)
@@ -269,14 +269,6 @@ namespace torteDor
                 MessageBox.Show("Nie je nastavený priečinok pre export vydaných faktúr.\n\nNastavte ho v Nastavení.",
                     "Odoslanie faktúr", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
-        }
-
-        private static XmlNamespaceManager createNsm(XmlDocument xmlDocument)
-        {
-            XmlNamespaceManager nsm = new XmlNamespaceManager(xmlDocument.NameTable);
-            nsm.AddNamespace("cac", ublAttDocument.NS_CAC);
-            nsm.AddNamespace("cbc", ublAttDocument.NS_CBC);
-            return nsm;
         }
 
         // Blokace UI podle toho, jestli se prave odesila.
@@ -460,7 +452,7 @@ namespace torteDor
             {
                 string xml = File.ReadAllText(file);
                 XmlDocument xmlDocument = formReceive.loadXml(file);
-                XmlNamespaceManager nsm = createNsm(xmlDocument);
+                XmlNamespaceManager nsm = formReceive.createNsm(xmlDocument);
                 bool creditNote = xmlDocument.DocumentElement.LocalName == "CreditNote";
                 string docUuid = formReceive.getXmlText(xmlDocument, nsm, "/*/cbc:UUID");
                 // Rovnaky subor da rovnaky kluc, takze opakovane odoslanie je jedno doruceni.
